@@ -1,0 +1,80 @@
+using System;
+using System.Json;
+using System.Net;
+using System.Threading.Tasks;
+
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Android.Runtime;
+using Android.Views;
+using Android.Widget;
+
+namespace soundapp
+{
+    [Activity(Label = "Activityjson")]
+    public class Activityjson : Activity
+    {
+        protected override void OnCreate(Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+
+            SetContentView(Resource.Layout.Activityjson);
+            Button btnjson = FindViewById<Button>(Resource.Id.button1);
+            TextView text1 = FindViewById<TextView>(Resource.Id.textView3);
+
+            btnjson.Click += async delegate
+            {
+                btnjson.Enabled = false;
+
+                string url = "http://qualevo.comli.com/json1.php";
+                var json = await FetchWeatherAsync(url);
+                var count = (json["result"]).ToString();
+                int Countss = json["result"].Count;
+                string[,] foo = new string[Countss, 3];
+                JsonValue result1 = json["result"];
+
+                for (int i = 0; i < Countss; i++)
+                {
+
+
+                    foo[i, 0] = (result1[i]["num"]).ToString();
+                    foo[i, 1] = (result1[i]["num1"]).ToString();
+                    foo[i, 2] = (result1[i]["num2"]).ToString();
+
+
+
+
+
+                }
+
+                text1.Text =  (foo[1, 2]);
+                btnjson.Enabled = true;
+            };
+
+
+        }
+        async Task<JsonValue> FetchWeatherAsync(string url)
+
+        {
+            // Create an HTTP web request using the URL:
+            HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(new Uri(url));
+            request.ContentType = "application/json";
+            request.Method = "GET";
+            // Send the request to the server and wait for the response:
+            using (WebResponse response = await request.GetResponseAsync())
+            {
+                // Get a stream representation of the HTTP web response:
+                using (System.IO.Stream stream = response.GetResponseStream())
+                {
+                    // Use this stream to build a JSON document object:
+                    JsonValue jsonDoc = await Task.Run(() => JsonObject.Load(stream));
+                    // Return the JSON document:
+                    return jsonDoc;
+                }
+            }
+        }
+
+
+    }
+}

@@ -1,0 +1,7 @@
+namespace soundapp
+{
+    public class countdownload
+    {
+        public int thiscount { get; set ; }
+    }
+}
