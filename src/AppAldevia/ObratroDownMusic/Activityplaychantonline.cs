@@ -272,9 +272,9 @@ namespace soundapp
                     chantforsinger[i, 3] = "";
                     chantforsinger[i, 4] = urlmusic;
                     chantforsinger[i, 5] = numsinger.ToString();
-
+                    i++;
                 }
-                i++;
+                countrowmusic = i;
 
             }
         }

@@ -1,0 +1,70 @@
+using System.IO;
+using Android.App;
+using Android.Widget;
+using AndroidSQLite;
+using Xunit;
+
+namespace soundapp.tests
+{
+    // Jobs 11, 12 and 13, and the rules of the data layer that the jobs rest on.
+    public class OtherTests
+    {
+        public OtherTests() => Phone.Reset();
+
+        [Fact]
+        public void JsonButtonShowsTheSecondRowsNum2AndIsDisabledWhileFetching()
+        {
+            Phone.Start<Activityjson>();
+            Assert.False(Host.Run(() =>
+            {
+                Phone.Tap(Resource.Id.button1);
+                return Phone.Find<Button>(Resource.Id.button1).Enabled;
+            }));
+            Phone.WaitFor(() => Phone.Find<Button>(Resource.Id.button1).Enabled);
+            Assert.Contains("second", Phone.Find<TextView>(Resource.Id.textView3).Text);
+        }
+
+        [Fact]
+        public void ClearingDeletesTheSavedChants()
+        {
+            Phone.SaveChant(11, "بالله عليك", 1, "1", "11.mp3");
+            Phone.SaveChant(21, "سرحت", 2, "1", "21.mp3");
+            Phone.Start<Activity1delete>();
+            Assert.Equal("", new SqliteDB().selectchant(11) + new SqliteDB().selectchant(21));
+        }
+
+        [Fact]
+        public void BundledDatabaseIsCopiedIntoTheFilesFolder()
+        {
+            string path = signals.FileAccessHelper.GetLocalFilePath("bundled.db3");
+            Assert.Equal(Path.Combine(Phone.Home, "bundled.db3"), path);
+            Assert.Equal(File.ReadAllBytes(Host.AppFile("Assets/zawamel.db3")), File.ReadAllBytes(path));
+        }
+
+        [Fact]
+        public void SavedChantsAreTheSingersOwnInChantOrderDescending()
+        {
+            Phone.SaveChant(11, "a", 1, "9", "11.mp3");
+            Phone.SaveChant(12, "b", 1, "10", "12.mp3");
+            Phone.SaveChant(21, "c", 2, "11", "21.mp3");
+            var chants = new SqliteDB().getallchantforsinger(1);
+            Assert.Equal(new[] { "12", "11", null }, new[] { chants[0, 0], chants[1, 0], chants[2, 0] });
+        }
+
+        [Fact]
+        public void DownloadCounterPositionsAndNotificationTableKeepTheirRows()
+        {
+            var db = new SqliteDB();
+            db.update(3);
+            Assert.Equal(3, db.getcountdownload());
+            db.Insertpostion(0);
+            db.Insertpostion(2);
+            Assert.Equal(new[] { 2, 0, 0 }, new[] { db.getallpostion()[0], db.getallpostion()[1], db.getallpostion()[2] });
+            db.deleteallpostion();
+            Assert.Equal(0, db.countpostion());
+            Assert.Equal("", db.selectchantthatsendnotifiaction(12));
+            db.Inserttonotificationtable(12);
+            Assert.Equal("12", db.selectchantthatsendnotifiaction(12));
+        }
+    }
+}

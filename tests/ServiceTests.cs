@@ -1,0 +1,50 @@
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Android.App;
+using Xunit;
+
+namespace soundapp.tests
+{
+    // Jobs 9 and 10: the new-chant notifications and the exit on a phone call.
+    public class ServiceTests
+    {
+        public ServiceTests() => Phone.Reset();
+
+        [Fact]
+        public void NewChantsAreNotifiedOnceAndANotificationOpensItsSingersList()
+        {
+            Phone.Start<MainActivity>();
+            Phone.WaitFor(() => Host.Notifications.Count == 2, 70);
+            var notification = Host.Notifications.Single(n => n.Id == 22);
+            Assert.Equal("امي اليمن", notification.Title);
+            Assert.Equal("تمتع بالاغنية المضافة لـابوبكر سالم", notification.Text);
+            Assert.Equal("12", new AndroidSQLite.SqliteDB().selectchantthatsendnotifiaction(12));
+            Host.TapNotification(Host.Notifications.IndexOf(notification));
+            Assert.Equal(2, Phone.Shows<Activitylist>().Intent.GetIntExtra("numsinger", 0));
+            Thread.Sleep(52000);
+            Assert.Equal(2, Host.NotifyCount);
+        }
+
+        [Fact]
+        public void APhoneCallEndsTheAppAndTheOtherActionDoesNot()
+        {
+            var home = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "device-" + Phone.Port)).FullName;
+            var start = new ProcessStartInfo("mono", Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "device.exe"))
+                { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true };
+            start.EnvironmentVariables["HOME"] = home;
+            start.EnvironmentVariables["http_proxy"] = "http://127.0.0.1:" + Phone.Port;
+            using (var device = Process.Start(start))
+            {
+                device.StandardInput.WriteLine("broadcast com.zawamel.text");
+                device.StandardInput.WriteLine("broadcast android.intent.action.PHONE_STATE");
+                device.StandardInput.WriteLine("start Activityjson");
+                Assert.True(device.WaitForExit(60000));
+                string screen = device.StandardOutput.ReadToEnd();
+                Assert.Contains("> broadcast com.zawamel.text\n== ", screen);
+                Assert.DoesNotContain("> start Activityjson", screen);
+            }
+        }
+    }
+}
