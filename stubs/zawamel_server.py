@@ -1,7 +1,7 @@
 #!/usr/bin/env python3
 """Stand-in for the app's web service (ZawamelService.asmx, SOAP 1.1) and its media hosts, answering as the
 HTTP proxy that http_proxy points at, by path. Usage: zawamel_server.py PORT DATA.json MEDIA_FOLDER"""
-import json, os, sys
+import json, os, sys, time
 import xml.etree.ElementTree as ET
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
 from urllib.parse import urlsplit
@@ -47,8 +47,14 @@ class Handler(BaseHTTPRequestHandler):
         self.send_header("Content-Type", content_type)
         self.send_header("Content-Length", str(len(body)))
         self.end_headers()
-        if self.command != "HEAD":
-            self.wfile.write(body)
+        try:
+            # media goes out at about 80 KB/s, as over a phone's network, so a download shows its progress
+            for start in range(0, len(body) if self.command != "HEAD" else 0, 4096):
+                self.wfile.write(body[start:start + 4096])
+                if content_type == "audio/mpeg":
+                    time.sleep(0.05)
+        except (BrokenPipeError, ConnectionResetError):
+            pass  # a player that read only the length
 
     def do_GET(self):
         path = urlsplit(self.path).path

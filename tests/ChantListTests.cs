@@ -47,6 +47,7 @@ namespace soundapp.tests
             Phone.Start<Activitylist>(ListOf(1));
             Phone.WaitFor(() => Phone.Rows == 3);
             Phone.TapRow(0, Resource.Id.imgdown);
+            Phone.WaitFor(() => Phone.RowView<TextView>(0, Resource.Id.txtVolume).Text.EndsWith("%"));
             Phone.WaitFor(() => Host.Toasts.Contains("  تم حفظ-بالله عليك"));
             Assert.Equal(File.ReadAllBytes(Path.Combine(Phone.Stubs, "media", "11.mp3")), File.ReadAllBytes(Path.Combine(Phone.Home, "11.mp3")));
             Assert.Equal("11", new SqliteDB().selectchant(11));

@@ -46,7 +46,8 @@ namespace Android.Widget
         public abstract int Count { get; }
         public abstract long GetItemId(int position);
         public abstract View GetView(int position, View convertView, ViewGroup parent);
-        public void NotifyDataSetChanged() { }
+        internal event Action Changed;
+        public void NotifyDataSetChanged() => Changed?.Invoke();
     }
 
     public abstract class BaseAdapter<T> : BaseAdapter
@@ -57,12 +58,22 @@ namespace Android.Widget
     public class AdapterView : ViewGroup
     {
         readonly List<View> rows = new List<View>();
-        public BaseAdapter Adapter { get; set; }
+        BaseAdapter adapter;
+        bool changed;
         public event EventHandler<ItemClickEventArgs> ItemClick;
 
-        // Draws the rows as the adapter gives them, each row keeping its view as a list recycles it.
+        public BaseAdapter Adapter
+        {
+            get => adapter;
+            set { adapter = value; rows.Clear(); changed = true; if (value != null) value.Changed += () => changed = true; }
+        }
+
+        // The rows as the adapter last drew them; a new adapter or a change of its data draws them again,
+        // each row keeping its view as a list recycles it.
         public IList<View> Rows()
         {
+            if (!changed) return rows;
+            changed = false;
             int count = Adapter?.Count ?? 0;
             if (rows.Count > count) rows.RemoveRange(count, rows.Count - count);
             for (int i = 0; i < count; i++)
