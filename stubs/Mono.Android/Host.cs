@@ -21,7 +21,6 @@ namespace Android.App
         public static readonly List<Dialog> Dialogs = new List<Dialog>();
         public static readonly List<string> Toasts = new List<string>();
         public static readonly List<Notification> Notifications = new List<Notification>();
-        public static readonly List<Exception> Crashes = new List<Exception>();
         public static readonly Dictionary<Type, Service> Services = new Dictionary<Type, Service>();
         public static int NotifyCount, InterstitialsShown;
         public static Intent Chooser;
@@ -38,7 +37,7 @@ namespace Android.App
                 foreach (var action in queue.GetConsumingEnumerable())
                 {
                     try { action(); }
-                    catch (Exception e) { lock (Crashes) Crashes.Add(e); Console.Error.WriteLine("app crashed: " + e); }
+                    catch (Exception e) { Console.Error.WriteLine("app crashed: " + e); }
                 }
             }) { IsBackground = true, Name = "main" };
             looper.Start();
@@ -78,22 +77,23 @@ namespace Android.App
 
         public static string AppFile(string path) => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, path);
 
-        public static string PackageName =>
-            (string)XDocument.Load(AppFile("Properties/AndroidManifest.xml")).Root.Attribute("package");
+        static readonly Lazy<string> packageName = new Lazy<string>(() =>
+            (string)XDocument.Load(AppFile("Properties/AndroidManifest.xml")).Root.Attribute("package"));
+        public static string PackageName => packageName.Value;
+
+        // The app's Resource.<kind> class, named by its ResourceDesigner attribute.
+        static Type Designer(string kind) => App.GetType(
+            App.GetCustomAttribute<Runtime.ResourceDesignerAttribute>().FullName + "+" + kind);
 
         // The value of the app's Resource.<kind>.<name> field, or 0.
         public static int ResourceId(string kind, string name)
         {
-            string designer = ((Runtime.ResourceDesignerAttribute)App.GetCustomAttributes(typeof(Runtime.ResourceDesignerAttribute), false)[0]).FullName;
-            var field = name == null ? null : App.GetType(designer + "+" + kind)?.GetField(name);
+            var field = name == null ? null : Designer(kind)?.GetField(name);
             return field == null ? 0 : (int)field.GetValue(null);
         }
 
-        public static string ResourceName(string kind, int id)
-        {
-            string designer = ((Runtime.ResourceDesignerAttribute)App.GetCustomAttributes(typeof(Runtime.ResourceDesignerAttribute), false)[0]).FullName;
-            return App.GetType(designer + "+" + kind).GetFields().First(f => (int)f.GetValue(null) == id).Name;
-        }
+        public static string ResourceName(string kind, int id) =>
+            Designer(kind).GetFields().First(f => (int)f.GetValue(null) == id).Name;
 
         // An explicit intent opens its activity on the next turn of the looper; an implicit one is a chooser.
         public static void StartActivity(Intent intent)
@@ -161,7 +161,7 @@ namespace Android.App
         {
             Run(() =>
             {
-                Stack.Clear(); Services.Clear(); Dialogs.Clear(); Toasts.Clear(); Crashes.Clear();
+                Stack.Clear(); Services.Clear(); Dialogs.Clear(); Toasts.Clear();
                 lock (Notifications) { Notifications.Clear(); NotifyCount = 0; }
                 Chooser = null; InBackground = false; InterstitialsShown = 0;
             });
