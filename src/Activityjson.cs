@@ -28,27 +28,31 @@ namespace soundapp
                 btnjson.Enabled = false;
 
                 string url = "http://qualevo.comli.com/json1.php";
-                var json = await FetchWeatherAsync(url);
-                var count = (json["result"]).ToString();
-                int Countss = json["result"].Count;
-                string[,] foo = new string[Countss, 3];
-                JsonValue result1 = json["result"];
-
-                for (int i = 0; i < Countss; i++)
+                try
                 {
+                    var json = await FetchWeatherAsync(url);
+                    var count = (json["result"]).ToString();
+                    int Countss = json["result"].Count;
+                    string[,] foo = new string[Countss, 3];
+                    JsonValue result1 = json["result"];
+
+                    for (int i = 0; i < Countss; i++)
+                    {
 
 
-                    foo[i, 0] = (result1[i]["num"]).ToString();
-                    foo[i, 1] = (result1[i]["num1"]).ToString();
-                    foo[i, 2] = (result1[i]["num2"]).ToString();
+                        foo[i, 0] = (result1[i]["num"]).ToString();
+                        foo[i, 1] = (result1[i]["num1"]).ToString();
+                        foo[i, 2] = (result1[i]["num2"]).ToString();
 
 
 
 
 
+                    }
+
+                    text1.Text =  (foo[1, 2]);
                 }
-
-                text1.Text =  (foo[1, 2]);
+                catch { }
                 btnjson.Enabled = true;
             };
 

@@ -121,6 +121,11 @@ namespace soundapp
         private void Nzservice_getchantforsingerlistCompleted(object sender, soundapp.nzawamel.getchantforsingerlistCompletedEventArgs e)
         {
              tableItems.Clear();
+            if (e.Error != null)
+            {
+                progressLayout.Visibility = ViewStates.Gone;
+                return;
+            }
             soundapp.nzawamel.Chant[] chantlest = e.Result;
            
             SqliteDB sqlite_db = new SqliteDB();
@@ -268,22 +273,30 @@ namespace soundapp
 
                         string filena = item.Channum + ".mp3";
                         string path = Path.Combine(storagePath, filena);
-                        byte[] filebytes = e.Result;
-                        progressbar.Progress = 0;
-                        textname.Text ="تم";
-                        File.WriteAllBytes(path, filebytes);
-                        //update and insert to database
                         SqliteDB sqlite_db = new SqliteDB();
-
-                        var n = sqlite_db.selectchant(item.Channum);
-                        if (n == "")
+                        if (e.Error == null)
                         {
-                            sqlite_db.InsertToChant( item.Channum, item.Channame, "",item.Chanurl, item.Chantime,item.ChantOrder, item.Singernum);
+                            byte[] filebytes = e.Result;
+                            progressbar.Progress = 0;
+                            textname.Text ="تم";
+                            File.WriteAllBytes(path, filebytes);
+                            //update and insert to database
+                            var n = sqlite_db.selectchant(item.Channum);
+                            if (n == "")
+                            {
+                                sqlite_db.InsertToChant( item.Channum, item.Channame, "",item.Chanurl, item.Chantime,item.ChantOrder, item.Singernum);
 
+                            }
+
+                            Toast _toast = Toast.MakeText(this.context, "  تم حفظ-" + item.Channame, ToastLength.Short);
+                            _toast.Show();
                         }
-
-                        Toast _toast = Toast.MakeText(this.context, "  تم حفظ-" + item.Channame, ToastLength.Short);
-                        _toast.Show();
+                        else
+                        {
+                            // a failed download shows its button again, and its row stays in the list
+                            item.visibal = true;
+                            this.NotifyDataSetChanged();
+                        }
                         int countdownload = 0;
                         countdownload = sqlite_db.getcountdownload();
                         countdownload--;
@@ -295,7 +308,8 @@ namespace soundapp
                             int countposition = sqlite_db.countpostion();
                             for (int i = 0; i < countposition; i++)
                             {
-                               items.RemoveAt(positions[i]);
+                               if (positions[i] < items.Count && !items[positions[i]].visibal)
+                                   items.RemoveAt(positions[i]);
                                 this.NotifyDataSetChanged();
 
                             }
@@ -361,6 +375,8 @@ namespace soundapp
 
         private void Nws_getallsingerlistCompleted(object sender, soundapp.nzawamel.getallsingerlistCompletedEventArgs e)
         {
+            if (e.Error != null)
+                return;
             soundapp.nzawamel.singer[] singerlist = e.Result;
           
             SqliteDB sqlite_db = new SqliteDB();

@@ -78,7 +78,14 @@ class Handler(BaseHTTPRequestHandler):
         call = ET.fromstring(body).find("{http://schemas.xmlsoap.org/soap/envelope/}Body")[0]
         name = call.tag.replace("{%s}" % TEMPURI, "")
         args = {child.tag.replace("{%s}" % TEMPURI, ""): child.text for child in call}
-        result = OPERATIONS[name](args)
+        try:
+            result = OPERATIONS[name](args)
+        except (KeyError, StopIteration) as error:  # data the operation needs is missing: a SOAP fault, as ASMX answers
+            fault = ('<?xml version="1.0" encoding="utf-8"?><soap:Envelope xmlns:soap="http://schemas.xmlsoap.org/soap/envelope/">'
+                     '<soap:Body><soap:Fault><faultcode>soap:Server</faultcode><faultstring>%s</faultstring></soap:Fault></soap:Body></soap:Envelope>'
+                     % escape(repr(error)))
+            return self.answer(500, fault.encode("utf-8"), "text/xml; charset=utf-8")
+        self.log_message("%s", name)
         envelope = ('<?xml version="1.0" encoding="utf-8"?><soap:Envelope xmlns:soap="http://schemas.xmlsoap.org/soap/envelope/">'
                     '<soap:Body><%sResponse xmlns="%s"><%sResult>%s</%sResult></%sResponse></soap:Body></soap:Envelope>'
                     % (name, TEMPURI, name, result, name, name))

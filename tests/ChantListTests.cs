@@ -79,5 +79,20 @@ namespace soundapp.tests
             Assert.Equal(ViewStates.Visible, Phone.RowView<Button>(0, Resource.Id.imgdown).Visibility);
             Assert.Equal(0, new SqliteDB().getcountdownload());
         }
+
+        [Fact]
+        public void AFailedDownloadShowsItsButtonAgainAndSavesNothing()
+        {
+            Phone.StartServer("../tests/faulty_data.json");
+            Phone.Start<Activitylist>(ListOf(4));
+            Phone.WaitFor(() => Phone.Rows == 1);
+            Phone.TapRow(0, Resource.Id.imgdown);
+            Phone.WaitFor(() => Phone.RowView<Button>(0, Resource.Id.imgdown).Visibility == ViewStates.Visible);
+            Assert.Equal(0, new SqliteDB().getcountdownload());
+            Assert.Equal("", new SqliteDB().selectchant(41));
+            Assert.Empty(Host.Toasts);
+            Assert.False(File.Exists(Path.Combine(Phone.Home, "41.mp3")));
+            Phone.WaitFor(() => Phone.Rows == 1);
+        }
     }
 }

@@ -98,5 +98,18 @@ namespace soundapp.tests
             Phone.Answer(true);
             Phone.Shows<MainActivity>();
         }
+
+        [Fact]
+        public void WhenTheServiceFailsTheScreensHideTheirProgress()
+        {
+            Phone.StartServer("../tests/faulty_data.json");
+            Phone.Start<MainActivity>();
+            Phone.WaitFor(() => Phone.Find<LinearLayout>(Resource.Id.progressLayout).Visibility == ViewStates.Gone);
+            Phone.Start<Activitysingeritems>();
+            Phone.WaitFor(() => Phone.Find<LinearLayout>(Resource.Id.progressLayout).Visibility == ViewStates.Gone);
+            Phone.Start<Activitylist>(ChantListTests.ListOf(5));
+            Phone.WaitFor(() => Phone.Find<LinearLayout>(Resource.Id.progressLayout).Visibility == ViewStates.Gone);
+            Assert.Equal(0, Phone.Rows);
+        }
     }
 }

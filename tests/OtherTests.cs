@@ -22,15 +22,25 @@ namespace soundapp.tests
             }));
             Phone.WaitFor(() => Phone.Find<Button>(Resource.Id.button1).Enabled);
             Assert.Contains("second", Phone.Find<TextView>(Resource.Id.textView3).Text);
+            // a reply with one row, then no reply: the button comes back and the text stays
+            Phone.StartServer("../tests/faulty_data.json");
+            Phone.Tap(Resource.Id.button1);
+            Phone.WaitFor(() => Phone.Find<Button>(Resource.Id.button1).Enabled);
+            Phone.StopServer();
+            Phone.Tap(Resource.Id.button1);
+            Phone.WaitFor(() => Phone.Find<Button>(Resource.Id.button1).Enabled);
+            Assert.Contains("second", Phone.Find<TextView>(Resource.Id.textView3).Text);
         }
 
         [Fact]
         public void ClearingDeletesTheSavedChants()
         {
+            for (int i = 0; i < 100; i++)
+                new SqliteDB().InsertToChant(100 + i, "", "", "", "", "1", 3);
             Phone.SaveChant(11, "بالله عليك", 1, "1", "11.mp3");
             Phone.SaveChant(21, "سرحت", 2, "1", "21.mp3");
             Phone.Start<Activity1delete>();
-            Assert.Equal("", new SqliteDB().selectchant(11) + new SqliteDB().selectchant(21));
+            Assert.Equal("", new SqliteDB().selectchant(11) + new SqliteDB().selectchant(21) + new SqliteDB().selectchant(100));
         }
 
         [Fact]
@@ -39,6 +49,9 @@ namespace soundapp.tests
             string path = signals.FileAccessHelper.GetLocalFilePath("bundled.db3");
             Assert.Equal(Path.Combine(Phone.Home, "bundled.db3"), path);
             Assert.Equal(File.ReadAllBytes(Host.AppFile("Assets/zawamel.db3")), File.ReadAllBytes(path));
+            File.WriteAllText(path, "saved");
+            signals.FileAccessHelper.GetLocalFilePath("bundled.db3");
+            Assert.Equal("saved", File.ReadAllText(path));
         }
 
         [Fact]
@@ -59,7 +72,10 @@ namespace soundapp.tests
             Assert.Equal(3, db.getcountdownload());
             db.Insertpostion(0);
             db.Insertpostion(2);
-            Assert.Equal(new[] { 2, 0, 0 }, new[] { db.getallpostion()[0], db.getallpostion()[1], db.getallpostion()[2] });
+            Assert.Equal(new[] { 2, 0 }, db.getallpostion());
+            for (int i = 0; i < 100; i++)
+                db.Insertpostion(1);
+            Assert.Equal(102, db.getallpostion().Length);
             db.deleteallpostion();
             Assert.Equal(0, db.countpostion());
             Assert.Equal("", db.selectchantthatsendnotifiaction(12));

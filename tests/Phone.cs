@@ -21,6 +21,7 @@ namespace soundapp.tests
         public static readonly string Stubs = FindStubs(AppDomain.CurrentDomain.BaseDirectory);
         public static int Port;
         static Process server;
+        static string served;
 
         static string FindStubs(string dir) =>
             Directory.Exists(Path.Combine(dir, "stubs")) ? Path.Combine(dir, "stubs") : FindStubs(Path.GetDirectoryName(dir.TrimEnd('/')));
@@ -30,21 +31,34 @@ namespace soundapp.tests
         {
             MediaPlayer.Current?.Stop();
             Host.Reset();
-            foreach (var file in Directory.GetFiles(Home).Where(f => f.EndsWith(".db3") || f.EndsWith(".mp3")))
-                File.Delete(file);
-            if (server == null || server.HasExited) StartServer();
+            // on the UI thread, so that what the last test left running there does not find its database half gone
+            Host.Run(() =>
+            {
+                foreach (var file in Directory.GetFiles(Home).Where(f => f.EndsWith(".db3") || f.EndsWith(".mp3")))
+                    File.Delete(file);
+            });
+            if (server == null || server.HasExited || served != "zawamel_data.json") StartServer();
         }
 
-        static void StartServer()
+        // The web service stand-in on a free port, serving the data file (relative to stubs/) and the sample media.
+        public static Process Serve(string data, out int port, bool log = false)
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
-            Port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            int free = port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            server = Process.Start(new ProcessStartInfo("python3", $"zawamel_server.py {Port} zawamel_data.json media")
-                { WorkingDirectory = Stubs, UseShellExecute = false });
+            var started = Process.Start(new ProcessStartInfo("python3", $"zawamel_server.py {port} {data} media")
+                { WorkingDirectory = Stubs, UseShellExecute = false, RedirectStandardError = log });
+            WaitFor(() => { try { using (new TcpClient("127.0.0.1", free)) return true; } catch (SocketException) { return false; } });
+            return started;
+        }
+
+        // The phone's server, restarted; the tests' faulty_data.json lacks the singers and has chants the service fails on.
+        public static void StartServer(string data = "zawamel_data.json")
+        {
+            if (server != null && !server.HasExited) StopServer();
+            server = Serve(served = data, out Port);
             WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", Port);
-            WaitFor(() => { try { using (new TcpClient("127.0.0.1", Port)) return true; } catch (SocketException) { return false; } });
         }
 
         public static void StopServer() { server.Kill(); server.WaitForExit(); }
@@ -54,9 +68,11 @@ namespace soundapp.tests
             var end = DateTime.UtcNow.AddSeconds(seconds);
             while (!Host.Run(condition))
             {
+                Assert.True(Host.Crashes == 0, "the app crashed");
                 Assert.True(DateTime.UtcNow < end, "timed out waiting");
                 Thread.Sleep(50);
             }
+            Assert.True(Host.Crashes == 0, "the app crashed");
         }
 
         public static T Start<T>(Intent intent = null) where T : Activity

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Android.App;
 using Android.Content;
 using Android.Media;
@@ -34,6 +35,7 @@ namespace soundapp.tests
         public void OnlinePlayerStreamsMovesThroughTheUnsavedChantsAndBackStopsIt()
         {
             PlayFirstOnline();
+            Phone.WaitFor(() => Text(Resource.Id.textView4) == "00:01");
             Assert.Equal("00:03", Text(Resource.Id.textView5));
             Assert.Equal("http://media-host.example/chants/11.mp3", Playing);
             Online(Resource.Id.btnplaysoundnextonline, "يا قمر", "http://chants-host.example/chants/12.mp3");
@@ -59,6 +61,24 @@ namespace soundapp.tests
             Assert.Equal("الاتصال للانترنت", Phone.Dialog.Title);
             Phone.Answer(true);
             Phone.Shows<MainActivity>();
+        }
+
+        static Intent OnlineOf(int singer, int chant, string url) => new Intent(Application.Context, typeof(Activityplaychantonline))
+            .PutExtra("singernum", singer).PutExtra("chantnum", chant).PutExtra("chanturl", url).PutExtra("chantname", "لحن");
+
+        [Fact]
+        public void OnlinePlayerStaysUpWhenItsListOrItsStreamFails()
+        {
+            Phone.StartServer("../tests/faulty_data.json");
+            Phone.Start<Activityplaychantonline>(OnlineOf(5, 51, "http://media-host.example/chants/11.mp3"));
+            Phone.WaitFor(() => Text(Resource.Id.txtchantname) == "لحن");
+            Phone.Tap(Resource.Id.btnplaysoundnextonline);
+            Phone.Tap(Resource.Id.btnplaysoundbeforeonline);
+            Phone.WaitFor(() => !Host.OpenDialogs.Any());
+            Assert.Equal("http://media-host.example/chants/11.mp3", Playing);
+            Phone.Start<Activityplaychantonline>(OnlineOf(4, 41, "http://media-host.example/chants/41.mp3"));
+            Phone.WaitFor(() => !Host.OpenDialogs.Any());
+            Assert.Null(Playing);
         }
 
         static Intent SavedOf(int singer) => new Intent(Application.Context, typeof(ActivityListChant))
@@ -91,6 +111,7 @@ namespace soundapp.tests
             Host.Back();
             Phone.Shows<MainActivity>();
             Assert.Null(Playing);
+            Phone.WaitFor(() => !Host.Stack.OfType<ActivityListChant>().Any());
         }
 
         [Fact]

@@ -19,6 +19,8 @@ namespace signals
 
         private static void CopyDatabaseIfNotExists(string dbPath)
         {
+            if (File.Exists(dbPath))
+                return;
             // read all bytes from the database file added as assets 
             using (BinaryReader br = new BinaryReader(Application.Context.Assets.Open("zawamel.db3")))
             {

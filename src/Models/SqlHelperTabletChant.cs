@@ -190,7 +190,7 @@ namespace AndroidSQLite
 
         public int[] getallpostion()
         {
-            int[] foo = new int[100];
+            int[] foo = new int[countpostion()];
             var db = new SQLiteConnection(dbPath);
             int ii = 0;
             var selectall = db.Query<postiondownload>("select * from postiondownload ORDER BY numpostion DESC"); ;
@@ -266,24 +266,14 @@ namespace AndroidSQLite
         {
 
             var db = new SQLiteConnection(dbPath);
-            tablechant Query3 = new tablechant();
-            for (int i = 0; i < 100; i++)
-            {
-                Query3.Id = i;
-                db.Delete(Query3);
-            }
+            db.DeleteAll<tablechant>();
              
         }
         public void deleteallpostion()
         {
 
             var db = new SQLiteConnection(dbPath);
-            postiondownload Query3 = new postiondownload();
-            for (int i = 0; i < 100; i++)
-            {
-                Query3.Id = i;
-                db.Delete(Query3);
-            }
+            db.DeleteAll<postiondownload>();
 
         }
 

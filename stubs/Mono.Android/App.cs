@@ -19,7 +19,11 @@ namespace Android.App
         protected virtual void OnCreate(Bundle savedInstanceState) { }
         protected virtual void OnResume() { }
 
-        public void SetContentView(int layoutResId) => content = LayoutInflater.Inflate(layoutResId, null);
+        public void SetContentView(int layoutResId)
+        {
+            content = LayoutInflater.Inflate(layoutResId, null);
+            foreach (var view in content.Tree()) view.Attached = true;
+        }
         public View FindViewById(int id) => content?.Find(id);
         public T FindViewById<T>(int id) where T : View => (T)FindViewById(id);
         public void RunOnUiThread(Action action) => Host.Post(action);

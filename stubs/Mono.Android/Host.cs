@@ -22,14 +22,14 @@ namespace Android.App
         public static readonly List<string> Toasts = new List<string>();
         public static readonly List<Notification> Notifications = new List<Notification>();
         public static readonly Dictionary<Type, Service> Services = new Dictionary<Type, Service>();
-        public static int NotifyCount, InterstitialsShown;
+        public static int NotifyCount, InterstitialsShown, Crashes;
         public static Intent Chooser;
         public static bool InBackground;
         static Assembly app;
 
         static Host()
         {
-            // The app's service blocks a pool thread for good each time it starts; keep threads for the rest.
+            // The app's service holds a pool thread for good (in the tests, one for each fresh phone); keep threads for the rest.
             ThreadPool.SetMinThreads(64, 64);
             looper = new Thread(() =>
             {
@@ -37,7 +37,7 @@ namespace Android.App
                 foreach (var action in queue.GetConsumingEnumerable())
                 {
                     try { action(); }
-                    catch (Exception e) { Console.Error.WriteLine("app crashed: " + e); }
+                    catch (Exception e) { Crashes++; Console.Error.WriteLine("app crashed: " + e); }
                 }
             }) { IsBackground = true, Name = "main" };
             looper.Start();
@@ -50,6 +50,8 @@ namespace Android.App
         }
 
         public static void Post(Action action) => queue.Add(action);
+
+        internal static bool OnLooper => Thread.CurrentThread == looper;
 
         public static void Run(Action action)
         {
@@ -163,7 +165,7 @@ namespace Android.App
             {
                 Stack.Clear(); Services.Clear(); Dialogs.Clear(); Toasts.Clear();
                 lock (Notifications) { Notifications.Clear(); NotifyCount = 0; }
-                Chooser = null; InBackground = false; InterstitialsShown = 0;
+                Chooser = null; InBackground = false; InterstitialsShown = Crashes = 0;
             });
         }
     }

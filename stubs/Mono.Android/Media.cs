@@ -107,5 +107,6 @@ namespace Android.Media
         }
 
         public void Reset() { Stop(); lock (this) { source = null; length = 0; position = 0; } }
+        public void Release() => Reset();
     }
 }

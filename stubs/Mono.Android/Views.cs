@@ -14,12 +14,22 @@ namespace Android.Views
     public class View
     {
         readonly Dictionary<int, object> tags = new Dictionary<int, object>();
+        ViewStates visibility;
+        internal bool Attached;
         public int Id { get; set; }
-        public ViewStates Visibility { get; set; }
+        public ViewStates Visibility { get => visibility; set => Change(ref visibility, value); }
         public bool Enabled { get; set; } = true;
         public int BackgroundResource { get; private set; }
         public readonly List<View> Children = new List<View>();
         public event EventHandler Click;
+
+        // As on Android, a change to a view on the screen from another thread than the UI thread throws.
+        protected void Change<T>(ref T field, T value)
+        {
+            if (Attached && !Host.OnLooper && !Equals(field, value))
+                throw new InvalidOperationException("Only the original thread that created a view hierarchy can touch its views.");
+            field = value;
+        }
 
         public void SetTag(int key, object tag) => tags[key] = tag;
         public object GetTag(int key) => tags.TryGetValue(key, out var tag) ? tag : null;

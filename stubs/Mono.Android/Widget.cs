@@ -7,7 +7,11 @@ using Android.Views;
 
 namespace Android.Widget
 {
-    public class TextView : View { public string Text { get; set; } }
+    public class TextView : View
+    {
+        string text;
+        public string Text { get => text; set => Change(ref text, value); }
+    }
     public class Button : TextView { }
     public class LinearLayout : ViewGroup { }
 

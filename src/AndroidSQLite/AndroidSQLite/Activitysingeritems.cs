@@ -181,6 +181,11 @@ namespace soundapp
                 DataTable th = new DataTable();
                 SqliteDB sc = new SqliteDB();
 
+                if (e.Error != null)
+                {
+                    progressLayout.Visibility = ViewStates.Gone;
+                    return;
+                }
                 foreach (singer s in e.Result)
                 {
                     if (sc.selectsinger(Convert.ToInt16(s.singernum)) == "")

@@ -223,6 +223,11 @@ namespace soundapp
         {
             SqliteDB sc = new SqliteDB();
 
+            if (e.Error != null)
+            {
+                progressLayout.Visibility = ViewStates.Gone;
+                return;
+            }
                 foreach (singer s in e.Result)
                 {
                     if (sc.selectsinger(Convert.ToInt16(s.singernum)) == "")

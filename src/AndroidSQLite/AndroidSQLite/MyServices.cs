@@ -16,6 +16,8 @@ namespace soundapp
     [Service]
     class MyServices : IntentService
     {
+        Task task;
+
         protected override void OnHandleIntent(Intent intent)
         {
         }
@@ -26,7 +28,10 @@ namespace soundapp
             
 
 
-            var task = new Task(() =>
+            // the service polls in one loop, however often the app starts it
+            if (task != null)
+                return StartCommandResult.Sticky;
+            task = new Task(() =>
             {
                 while (true)
                 {

@@ -129,7 +129,7 @@ namespace soundapp
 					   PreparePlayer(path3 + "/" + nextchantitem + ".mp3");
 					   if (player != null)
 					   {
-						   player.Reset();
+						   player.Release();
 					   }
 					   player = MediaPlayer.Create(this, Android.Net.Uri.Parse(path3 + "/" + nextchantitem + ".mp3"));
 					   player.Start();
@@ -170,7 +170,7 @@ namespace soundapp
 				
 				   	if (player != null)
 				   	{
-				   		player.Reset();
+				   		player.Release();
 				   	}
 				   	player = MediaPlayer.Create(this, Android.Net.Uri.Parse(path + "/" + chantbefore + ".mp3"));
 				   	player.Start();
@@ -255,7 +255,7 @@ namespace soundapp
 				PreparePlayer(path3 + "/" + nextchantitem + ".mp3");
 				if (player != null)
 				{
-					player.Reset();
+					player.Release();
 				}
 				player = MediaPlayer.Create(this, Android.Net.Uri.Parse(path3 + "/" + nextchantitem + ".mp3"));
 				player.Start();
@@ -280,7 +280,7 @@ namespace soundapp
 				PreparePlayer(path3 + "/" + t.Channum + ".mp3");
 				if (player != null)
 				{
-					player.Reset();
+					player.Release();
 				}
 				player = MediaPlayer.Create(this, Android.Net.Uri.Parse(path3 + "/" + t.Channum + ".mp3"));
 				player.Start();
@@ -313,10 +313,13 @@ namespace soundapp
 
 		protected void t_Elapsed(object sender, ElapsedEventArgs e)
 		{
-			seekBar1.Progress = player.CurrentPosition;
-			TimeSpan t = TimeSpan.FromMilliseconds(player.CurrentPosition);
-			string countDown = t.ToString(@"mm\:ss");
-			txtremaintime.Text = countDown;
+			RunOnUiThread(() =>
+			{
+				seekBar1.Progress = player.CurrentPosition;
+				TimeSpan t = TimeSpan.FromMilliseconds(player.CurrentPosition);
+				string countDown = t.ToString(@"mm\:ss");
+				txtremaintime.Text = countDown;
+			});
 
 		}
 
@@ -331,8 +334,10 @@ namespace soundapp
 			{
 				player.Stop();
 			}
+			this.timing.Stop();
 			var activity2 = new Intent(this, typeof(MainActivity));
 			StartActivity(activity2);
+			Finish();
 		}
 		public class HomeScreenAdapter : BaseAdapter<TableItem>
 		{

@@ -89,22 +89,30 @@ namespace soundapp
 
             new System.Threading.Thread(new System.Threading.ThreadStart(delegate
             {
-                PreparePlayer(chanturl);
-                if (player != null)
+                try
                 {
-                    player.Reset();
+                    PreparePlayer(chanturl);
+                    if (player != null)
+                    {
+                        player.Release();
+                    }
+                    player = MediaPlayer.Create(this, Android.Net.Uri.Parse(chanturl));
+                    player.Start();
+                    this.timing.Start();
+                    RunOnUiThread(() => {
+                        progressDialog1.Hide();
+                        TimeSpan t = TimeSpan.FromMilliseconds(player.Duration);
+                        string countDown = t.ToString(@"mm\:ss");
+                        txtfulltime.Text = countDown;
+                        txtchantname.Text = namechant;
+                        thismusicplay = numchatn.ToString();
+                    });
                 }
-                player = MediaPlayer.Create(this, Android.Net.Uri.Parse(chanturl));
-                player.Start();
-                this.timing.Start();
-                RunOnUiThread(() => {
-                    progressDialog1.Hide();
-                    TimeSpan t = TimeSpan.FromMilliseconds(player.Duration);
-                    string countDown = t.ToString(@"mm\:ss");
-                    txtfulltime.Text = countDown;
-                    txtchantname.Text = namechant;
-                    thismusicplay = numchatn.ToString();
-                });
+                catch
+                {
+                    // the chant could not be streamed: the dialog closes and the app goes on
+                    RunOnUiThread(() => progressDialog1.Hide());
+                }
             })).Start();
             btnplaypuss.Click += (e, t) =>
 			{
@@ -168,26 +176,39 @@ namespace soundapp
 						}
 					}
 				}
+				if (nextplay == "")
+				{
+					progressDialog.Hide();
+					this.timing.Start();
+					return;
+				}
 				thismusicplay = nextchantitem;
 
 				new System.Threading.Thread(new System.Threading.ThreadStart(delegate
 				{
-					PreparePlayer(nextplay);
-					if (player != null)
+					try
 					{
-						player.Reset();
+						PreparePlayer(nextplay);
+						if (player != null)
+						{
+							player.Release();
+						}
+						player = MediaPlayer.Create(this, Android.Net.Uri.Parse(nextplay));
+						player.Start();
+						this.timing.Start();
+						RunOnUiThread(() => {
+							progressDialog.Hide();
+							TimeSpan span = TimeSpan.FromMilliseconds(player.Duration);
+							string countDown = span.ToString(@"mm\:ss");
+							txtfulltime.Text = countDown;
+							txtchantname.Text = songname;
+							player.Completion += Player_Completion;
+						});
 					}
-					player = MediaPlayer.Create(this, Android.Net.Uri.Parse(nextplay));
-					player.Start();
-					this.timing.Start();
-					RunOnUiThread(() => {
-						progressDialog.Hide();
-						TimeSpan span = TimeSpan.FromMilliseconds(player.Duration);
-						string countDown = span.ToString(@"mm\:ss");
-						txtfulltime.Text = countDown;
-						txtchantname.Text = songname;
-						player.Completion += Player_Completion;
-					});
+					catch
+					{
+						RunOnUiThread(() => progressDialog.Hide());
+					}
 				})).Start();
 			};
 
@@ -221,26 +242,39 @@ namespace soundapp
 						}
 					}
 				}
+				if (nextplay == "")
+				{
+					progressDialog.Hide();
+					this.timing.Start();
+					return;
+				}
 				thismusicplay = chantbefore;
 
 				new System.Threading.Thread(new System.Threading.ThreadStart(delegate
 				{
-					PreparePlayer(nextplay);
-					if (player != null)
+					try
 					{
-						player.Reset();
+						PreparePlayer(nextplay);
+						if (player != null)
+						{
+							player.Release();
+						}
+						player = MediaPlayer.Create(this, Android.Net.Uri.Parse(nextplay));
+						player.Start();
+						this.timing.Start();
+						RunOnUiThread(() => {
+							progressDialog.Hide();
+							TimeSpan span = TimeSpan.FromMilliseconds(player.Duration);
+							string countDown = span.ToString(@"mm\:ss");
+							txtfulltime.Text = countDown;
+							txtchantname.Text = songname;
+							player.Completion += Player_Completion;
+						});
 					}
-					player = MediaPlayer.Create(this, Android.Net.Uri.Parse(nextplay));
-					player.Start();
-					this.timing.Start();
-					RunOnUiThread(() => {
-						progressDialog.Hide();
-						TimeSpan span = TimeSpan.FromMilliseconds(player.Duration);
-						string countDown = span.ToString(@"mm\:ss");
-						txtfulltime.Text = countDown;
-						txtchantname.Text = songname;
-						player.Completion += Player_Completion;
-					});
+					catch
+					{
+						RunOnUiThread(() => progressDialog.Hide());
+					}
 				})).Start();
 			};
 		}
@@ -249,6 +283,8 @@ namespace soundapp
         {
             nzawamel.Chant[] resultlist;
 
+            if (e.Error != null)
+                return;
             resultlist = e.Result;
             AndroidSQLite.SqliteDB mysqlitedb = new AndroidSQLite.SqliteDB();
             int i = 0;
@@ -309,24 +345,31 @@ namespace soundapp
             thismusicplay = nextchantitem;
             new System.Threading.Thread(new System.Threading.ThreadStart(delegate
             {
-                PreparePlayer(nextplay);
-                if (player != null)
+                try
                 {
-                    player.Reset();
+                    PreparePlayer(nextplay);
+                    if (player != null)
+                    {
+                        player.Release();
+                    }
+                    player = MediaPlayer.Create(this, Android.Net.Uri.Parse(nextplay));
+                    player.Start();
+
+                    this.timing.Start();
+
+                    RunOnUiThread(() => {
+                        progressDialog.Hide();
+                        TimeSpan t = TimeSpan.FromMilliseconds(player.Duration);
+                        string countDown = t.ToString(@"mm\:ss");
+                        txtfulltime.Text = countDown;
+                        txtchantname.Text = songname;
+                        player.Completion += Player_Completion;
+                    });
                 }
-                player = MediaPlayer.Create(this, Android.Net.Uri.Parse(nextplay));
-                player.Start();
-
-                this.timing.Start();
-
-                RunOnUiThread(() => {
-                    progressDialog.Hide();
-                    TimeSpan t = TimeSpan.FromMilliseconds(player.Duration);
-                    string countDown = t.ToString(@"mm\:ss");
-                    txtfulltime.Text = countDown;
-                    txtchantname.Text = songname;
-                    player.Completion += Player_Completion;
-                });
+                catch
+                {
+                    RunOnUiThread(() => progressDialog.Hide());
+                }
             })).Start();
 
 
@@ -363,17 +406,24 @@ namespace soundapp
             player.SetAudioStreamType(Stream.Music);
             player.SetDataSource(filePath);
             player.Prepare();
-            seekBar1.Max = player.Duration;
-            txtfulltime.Visibility = ViewStates.Visible;
-            txtremaintime.Visibility = ViewStates.Visible;
+            int duration = player.Duration;
+            RunOnUiThread(() =>
+            {
+                seekBar1.Max = duration;
+                txtfulltime.Visibility = ViewStates.Visible;
+                txtremaintime.Visibility = ViewStates.Visible;
+            });
         }
 
         protected void t_Elapsed(object sender, ElapsedEventArgs e)
         {
-            seekBar1.Progress = player.CurrentPosition;
-            TimeSpan t = TimeSpan.FromMilliseconds(player.CurrentPosition);
-            string countDown = t.ToString(@"mm\:ss");
-            txtremaintime.Text = countDown;
+            RunOnUiThread(() =>
+            {
+                seekBar1.Progress = player.CurrentPosition;
+                TimeSpan t = TimeSpan.FromMilliseconds(player.CurrentPosition);
+                string countDown = t.ToString(@"mm\:ss");
+                txtremaintime.Text = countDown;
+            });
 
 
         }
@@ -390,6 +440,7 @@ namespace soundapp
                     {
                         player.Stop();
                     }
+                    this.timing.Stop();
 
                     break;
 
