@@ -214,7 +214,7 @@ namespace soundapp
                         items[gf].visibal = false;
                             int countdownload = sqlite_db.getcountdownload();
                             countdownload++;
-                            sqlite_db.Insertpostion(position);
+                            sqlite_db.Insertposition(position);
                             sqlite_db.update(countdownload);
                         img.Visibility = ViewStates.Gone;
                         progressbar.Visibility = ViewStates.Visible;
@@ -304,8 +304,8 @@ namespace soundapp
                         if (sqlite_db.getcountdownload() == 0)
                         {
                            
-                            int[] positions = sqlite_db.getallpostion();
-                            int countposition = sqlite_db.countpostion();
+                            int[] positions = sqlite_db.getallposition();
+                            int countposition = sqlite_db.countposition();
                             for (int i = 0; i < countposition; i++)
                             {
                                if (positions[i] < items.Count && !items[positions[i]].visibal)
@@ -314,7 +314,7 @@ namespace soundapp
 
                             }
                             sqlite_db.update( 0);
-                            sqlite_db.deleteallpostion();
+                            sqlite_db.deleteallposition();
 
 
                         }

@@ -73,7 +73,7 @@ namespace soundapp
                         nums = Convert.ToInt16(s);
 
 
-                    if (sc.selectchantthatsendnotifiaction(nums) == "")
+                    if (sc.selectchantthatsendnotification(nums) == "")
                     {
                         sc.Inserttonotificationtable(nums);
 

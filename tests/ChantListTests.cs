@@ -73,7 +73,7 @@ namespace soundapp.tests
             Phone.TapRow(0, Resource.Id.imgdown);
             Phone.WaitFor(() => Phone.Rows == 1);
             Assert.Equal("شيلة الوطن", Phone.RowTexts(Resource.Id.heding)[0]);
-            Assert.Equal(0, new SqliteDB().countpostion());
+            Assert.Equal(0, new SqliteDB().countposition());
             Phone.SaveChant(13, "شيلة الوطن", 1, "3", "12.mp3");
             Phone.TapRow(0, Resource.Id.imgdown);
             Assert.Equal(ViewStates.Visible, Phone.RowView<Button>(0, Resource.Id.imgdown).Visibility);

@@ -70,17 +70,17 @@ namespace soundapp.tests
             var db = new SqliteDB();
             db.update(3);
             Assert.Equal(3, db.getcountdownload());
-            db.Insertpostion(0);
-            db.Insertpostion(2);
-            Assert.Equal(new[] { 2, 0 }, db.getallpostion());
+            db.Insertposition(0);
+            db.Insertposition(2);
+            Assert.Equal(new[] { 2, 0 }, db.getallposition());
             for (int i = 0; i < 100; i++)
-                db.Insertpostion(1);
-            Assert.Equal(102, db.getallpostion().Length);
-            db.deleteallpostion();
-            Assert.Equal(0, db.countpostion());
-            Assert.Equal("", db.selectchantthatsendnotifiaction(12));
+                db.Insertposition(1);
+            Assert.Equal(102, db.getallposition().Length);
+            db.deleteallposition();
+            Assert.Equal(0, db.countposition());
+            Assert.Equal("", db.selectchantthatsendnotification(12));
             db.Inserttonotificationtable(12);
-            Assert.Equal("12", db.selectchantthatsendnotifiaction(12));
+            Assert.Equal("12", db.selectchantthatsendnotification(12));
         }
     }
 }

@@ -27,7 +27,7 @@ namespace soundapp.tests
             var notification = Host.Notifications.Single(n => n.Id == 22);
             Assert.Equal("امي اليمن", notification.Title);
             Assert.Equal("تمتع بالاغنية المضافة لـابوبكر سالم", notification.Text);
-            Assert.Equal("12", new AndroidSQLite.SqliteDB().selectchantthatsendnotifiaction(12));
+            Assert.Equal("12", new AndroidSQLite.SqliteDB().selectchantthatsendnotification(12));
             Host.TapNotification(Host.Notifications.IndexOf(notification));
             Assert.Equal(2, Phone.Shows<Activitylist>().Intent.GetIntExtra("numsinger", 0));
             Thread.Sleep(52000);

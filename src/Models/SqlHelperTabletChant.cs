@@ -97,25 +97,25 @@ namespace AndroidSQLite
             }
             catch { }
         }
-        public string[,] getallchantforsinger(int singerunm)
+        public string[,] getallchantforsinger(int singernum)
         {
-            string[,] foo = new string[1000, 6];
+            string[,] rows = new string[1000, 6];
             var db = new SQLiteConnection(dbPath);
              int ii = 0;
-            var selectall = db.Query<tablechant>("select * from tablechant WHERE singernum = ? ORDER BY cast(chantorder as int) DESC",singerunm); ;
+            var selectall = db.Query<tablechant>("select * from tablechant WHERE singernum = ? ORDER BY cast(chantorder as int) DESC",singernum);
             foreach (var s in selectall)
             {
-                foo[ii, 0] = s.chantnum.ToString();
-                foo[ii, 1] = s.chantname.ToString();
-                foo[ii, 2] = s.chantimage.ToString();
-                foo[ii, 3] = s.chanttime.ToString();
-                foo[ii, 4] = s.chanturl.ToString();
-                foo[ii, 5] = s.singernum.ToString();
+                rows[ii, 0] = s.chantnum.ToString();
+                rows[ii, 1] = s.chantname.ToString();
+                rows[ii, 2] = s.chantimage.ToString();
+                rows[ii, 3] = s.chanttime.ToString();
+                rows[ii, 4] = s.chanturl.ToString();
+                rows[ii, 5] = s.singernum.ToString();
 
                 ii++;
             }
 
-            return foo;
+            return rows;
 
 
         }
@@ -123,8 +123,8 @@ namespace AndroidSQLite
         {
             string n = "";
             var db = new SQLiteConnection(dbPath);
-            var selecteo = db.Query<tablechant>("SELECT * FROM tablechant WHERE chantnum = ?", chantnum);
-            foreach (var s in selecteo)
+            var selected = db.Query<tablechant>("SELECT * FROM tablechant WHERE chantnum = ?", chantnum);
+            foreach (var s in selected)
             {
                 n = n + s.chantnum;
             }
@@ -156,8 +156,8 @@ namespace AndroidSQLite
         {
             string n = "";
             var db = new SQLiteConnection(dbPath);
-            var selecteo = db.Query<tablesingers>("SELECT * FROM tablesingers WHERE singernum = ?", singernum);
-            foreach (var s in selecteo)
+            var selected = db.Query<tablesingers>("SELECT * FROM tablesingers WHERE singernum = ?", singernum);
+            foreach (var s in selected)
             {
                 n = n + s.singernum;
             }
@@ -167,57 +167,57 @@ namespace AndroidSQLite
 
         public string[,] getallsinger()
         {
-            string[,] foo = new string[1000, 6];
+            string[,] rows = new string[1000, 6];
             var db = new SQLiteConnection(dbPath);
             int ii = 0;
-            var selectall = db.Query<tablesingers>("select * from tablesingers ORDER BY cast(singerorder as int)"); ;
+            var selectall = db.Query<tablesingers>("select * from tablesingers ORDER BY cast(singerorder as int)");
             foreach (var s in selectall)
             {
-                foo[ii, 0] = s.singernum.ToString();
-                foo[ii, 1] = s.singername.ToString();
-                foo[ii, 2] = s.singerimage.ToString();
-                foo[ii, 3] = s.singeremail.ToString();
-                foo[ii, 4] = s.singermobile.ToString();
-                foo[ii, 5] = s.singerorder.ToString();
+                rows[ii, 0] = s.singernum.ToString();
+                rows[ii, 1] = s.singername.ToString();
+                rows[ii, 2] = s.singerimage.ToString();
+                rows[ii, 3] = s.singeremail.ToString();
+                rows[ii, 4] = s.singermobile.ToString();
+                rows[ii, 5] = s.singerorder.ToString();
                
                 ii++;
             }
 
-            return foo;
+            return rows;
 
 
         }
 
-        public int[] getallpostion()
+        public int[] getallposition()
         {
-            int[] foo = new int[countpostion()];
+            int[] positions = new int[countposition()];
             var db = new SQLiteConnection(dbPath);
             int ii = 0;
-            var selectall = db.Query<postiondownload>("select * from postiondownload ORDER BY numpostion DESC"); ;
+            var selectall = db.Query<postiondownload>("select * from postiondownload ORDER BY numpostion DESC");
             foreach (var s in selectall)
             {
-                foo[ii] = s.numpostion;
+                positions[ii] = s.numpostion;
 
                 ii++;
             }
 
-            return foo;
+            return positions;
 
 
         }
-        public int countpostion()
+        public int countposition()
         {
            
             var db = new SQLiteConnection(dbPath);
-            int ii = 0;
-            var selectall = db.Query<postiondownload>("select * from postiondownload ORDER BY numpostion DESC"); ;
+            int count = 0;
+            var selectall = db.Query<postiondownload>("select * from postiondownload ORDER BY numpostion DESC");
             foreach (var s in selectall)
             {
           
-                ii++;
+                count++;
             }
 
-            return ii;
+            return count;
 
 
         }
@@ -227,39 +227,36 @@ namespace AndroidSQLite
         {
            int countall=0;
             var db = new SQLiteConnection(dbPath);
-            int ii = 0;
-            var selectall = db.Query<counddownload>("select * from counddownload"); ;
+            var selectall = db.Query<counddownload>("select * from counddownload");
             foreach (var s in selectall)
             {
                 countall = s.coundd;
-                ii++;
             }
 
             return countall;
 
 
         }
-        public void Insert(int countd)
+        public void Insert(int count)
         {
             var db = new SQLiteConnection(dbPath);
-            db.Insert(new counddownload { coundd = countd });
+            db.Insert(new counddownload { coundd = count });
         }
         //insert postion
-        public void Insertpostion(int countd)
+        public void Insertposition(int position)
         {
             var db = new SQLiteConnection(dbPath);
-            db.Insert(new postiondownload { numpostion = countd });
+            db.Insert(new postiondownload { numpostion = position });
         }
        
-        public void update(int id)
+        public void update(int count)
         {
-            int idd = 1;
             var db = new SQLiteConnection(dbPath);
 
-            counddownload Query1 = new counddownload();
-            Query1.coundd = id;
-            Query1.Id = idd;
-            db.Update(Query1);
+            counddownload row = new counddownload();
+            row.coundd = count;
+            row.Id = 1;
+            db.Update(row);
 
         }
         public void delete()
@@ -269,7 +266,7 @@ namespace AndroidSQLite
             db.DeleteAll<tablechant>();
              
         }
-        public void deleteallpostion()
+        public void deleteallposition()
         {
 
             var db = new SQLiteConnection(dbPath);
@@ -281,12 +278,12 @@ namespace AndroidSQLite
 
         // noification
 
-        public string selectchantthatsendnotifiaction(int chantnum)
+        public string selectchantthatsendnotification(int chantnum)
         {
             string n = "";
             var db = new SQLiteConnection(dbPath);
-            var selecteo = db.Query<tablechant>("SELECT * FROM notificationtable WHERE chantnum = ?", chantnum);
-            foreach (var s in selecteo)
+            var selected = db.Query<tablechant>("SELECT * FROM notificationtable WHERE chantnum = ?", chantnum);
+            foreach (var s in selected)
             {
                 n = n + s.chantnum;
             }
