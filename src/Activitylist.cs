@@ -46,23 +46,23 @@ namespace soundapp
             namesinger = Intent.GetStringExtra("namesinger");
             imagesinger = Intent.GetIntExtra("imagesinger", 0);
             this.Title = " تحميل اغاني-" + namesinger;
-            ImageView pay = FindViewById<ImageView>(Resource.Id.mylist);
+            ImageView imgmylist = FindViewById<ImageView>(Resource.Id.mylist);
             ImageView imgshare = FindViewById<ImageView>(Resource.Id.share);
             imgshare.Click += new EventHandler(Imgshare_Click);
-            pay.Click += new EventHandler(Imgsave_Click);
+            imgmylist.Click += new EventHandler(Imgsave_Click);
            
 
 
             Testconnection ts = new Testconnection();
-            if ((ts).CheckInternetConnection())
+            if (ts.CheckInternetConnection())
             {
                 SqliteDB sqlite_db3 = new SqliteDB();
                 sqlite_db3.update( 0);
                 progressLayout = FindViewById<LinearLayout>(Resource.Id.progressLayout);
                 list = FindViewById<ListView>(Resource.Id.list);
-                soundapp.nzawamel.ZawamelService nger = new soundapp.nzawamel.ZawamelService();
-                nger.getchantforsingerlistAsync("thismyapp", Convert.ToInt16(numsinger));
-                nger. getchantforsingerlistCompleted += Nzservice_getchantforsingerlistCompleted;
+                soundapp.nzawamel.ZawamelService nzservice = new soundapp.nzawamel.ZawamelService();
+                nzservice.getchantforsingerlistAsync("thismyapp", numsinger);
+                nzservice.getchantforsingerlistCompleted += Nzservice_getchantforsingerlistCompleted;
                 insertsingers();
 
             }
@@ -126,24 +126,24 @@ namespace soundapp
                 progressLayout.Visibility = ViewStates.Gone;
                 return;
             }
-            soundapp.nzawamel.Chant[] chantlest = e.Result;
+            soundapp.nzawamel.Chant[] chantlist = e.Result;
            
             SqliteDB sqlite_db = new SqliteDB();
-            foreach (soundapp.nzawamel.Chant item in chantlest)
+            foreach (soundapp.nzawamel.Chant item in chantlist)
             {
                 string n = sqlite_db.selectchant(Convert.ToInt16(item.chantnum));
-                string urlcahnt = item.chanturl;
-                if (urlcahnt.Contains("shylt"))
+                string urlchant = item.chanturl;
+                if (urlchant.Contains("shylt"))
                 {
-                     urlcahnt = "http://sheelat.com/uploads/songs/"+item.chanturl;
+                     urlchant = "http://sheelat.com/uploads/songs/"+item.chanturl;
                 }
                 else {
-                    urlcahnt = "http://media-host.example/chants/" + item.chanturl;
+                    urlchant = "http://media-host.example/chants/" + item.chanturl;
                 }
                 if (n == "")
                 {
                     tableItems.Add(new TableItem(Heading: "", Channum: Convert.ToInt16(item.chantnum), Channame: item.chantname,
-                        Chanurl: urlcahnt, Chantime: item.chanttime, Singernum: numsinger, Singername: namesinger, SingerImage: imagesinger, ChantOrder: item.chantorder));
+                        Chanurl: urlchant, Chantime: item.chanttime, Singernum: numsinger, Singername: namesinger, SingerImage: imagesinger, ChantOrder: item.chantorder));
                    
                   list.Adapter = new HomeScreenAdapter(this, tableItems);
 
@@ -182,10 +182,10 @@ namespace soundapp
                 
                 TableItem item = items[position];
                 View view = convertView;
-                 Button img ,pay;
+                 Button img, play;
                 
                  ProgressBar progressbar;
-                 TextView textname;
+                 TextView txtprogress;
                   WebClient client = new WebClient();
 
                   string storagePath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
@@ -195,39 +195,38 @@ namespace soundapp
                     view = context.LayoutInflater.Inflate(Resource.Layout.item, null);
                     img = view.FindViewById<Button>(Resource.Id.imgdown);
                 
-                    pay = view.FindViewById<Button>(Resource.Id.imgplay);
+                    play = view.FindViewById<Button>(Resource.Id.imgplay);
                     
                     progressbar = view.FindViewById<ProgressBar>(Resource.Id.progressBar1);
-                    textname = view.FindViewById<TextView>(Resource.Id.txtVolume);
+                    txtprogress = view.FindViewById<TextView>(Resource.Id.txtVolume);
                     img.Click += delegate (object sender, EventArgs args)
                     {
-                        int gf =(int) ((Button)sender).GetTag(Resource.Id.imgdown);
+                        int row = (int)((Button)sender).GetTag(Resource.Id.imgdown);
 
-                        item = items[gf];
-                        var n = item.Channame;
+                        item = items[row];
 
                         SqliteDB sqlite_db = new SqliteDB();
                         var p = sqlite_db.selectchant(item.Channum);
                         if (p == "")
                         { 
-                        position = gf;
-                        items[gf].visibal = false;
+                        position = row;
+                        items[row].visible = false;
                             int countdownload = sqlite_db.getcountdownload();
                             countdownload++;
                             sqlite_db.Insertposition(position);
                             sqlite_db.update(countdownload);
                         img.Visibility = ViewStates.Gone;
                         progressbar.Visibility = ViewStates.Visible;
-                        textname.Visibility = ViewStates.Visible;
+                        txtprogress.Visibility = ViewStates.Visible;
                         client.DownloadDataAsync(new Uri(item.Chanurl), storagePath);
                         }
                     };
-                    pay.Click += delegate (object sender, EventArgs args)
+                    play.Click += delegate (object sender, EventArgs args)
                     {
 
-                        int gg = (int)((Button)sender).GetTag(Resource.Id.imgplay);
+                        int row = (int)((Button)sender).GetTag(Resource.Id.imgplay);
 
-                        item = items[gg];
+                        item = items[row];
                         Intent intent = new Intent(context, typeof(Activityplaychantonline));
                         intent.PutExtra("chanturl", item.Chanurl);
                         intent.PutExtra("chantname", item.Channame);
@@ -241,11 +240,11 @@ namespace soundapp
              
                 } else {
                     img = view.FindViewById<Button>(Resource.Id.imgdown);
-                    pay = view.FindViewById<Button>(Resource.Id.imgplay);
+                    play = view.FindViewById<Button>(Resource.Id.imgplay);
                    
 
                     progressbar = view.FindViewById<ProgressBar>(Resource.Id.progressBar1);
-                    textname = view.FindViewById<TextView>(Resource.Id.txtVolume);
+                    txtprogress = view.FindViewById<TextView>(Resource.Id.txtVolume);
                 }
 
 
@@ -253,32 +252,32 @@ namespace soundapp
                 view.FindViewById<TextView>(Resource.Id.heding).Text = item.Channame;
                 view.FindViewById<TextView>(Resource.Id.Singer).Text = item.Singername;
                 img.SetTag(Resource.Id.imgdown, position);
-                pay.SetTag(Resource.Id.imgplay,position);
+                play.SetTag(Resource.Id.imgplay, position);
 
                 #region DownloadOnlyOnce
                 client.DownloadProgressChanged += delegate (object sender, DownloadProgressChangedEventArgs e)
                 {
                     /// RecivedBytes
-                    double bytesIn = double.Parse(e.BytesReceived.ToString());
+                    double bytesIn = e.BytesReceived;
                     /// TotalBytes
-                    double totalBytes = double.Parse(e.TotalBytesToReceive.ToString());
+                    double totalBytes = e.TotalBytesToReceive;
                     /// Percentage 
                     double percentage = bytesIn / totalBytes * 100;
-                    textname.Text = Math.Truncate(percentage) + "%";
+                    txtprogress.Text = Math.Truncate(percentage) + "%";
                     progressbar.Progress = Convert.ToInt16(Math.Truncate(percentage));
 
                 };
                 client.DownloadDataCompleted += delegate (object sender1, DownloadDataCompletedEventArgs e)
                     {
 
-                        string filena = item.Channum + ".mp3";
-                        string path = Path.Combine(storagePath, filena);
+                        string filename = item.Channum + ".mp3";
+                        string path = Path.Combine(storagePath, filename);
                         SqliteDB sqlite_db = new SqliteDB();
                         if (e.Error == null)
                         {
                             byte[] filebytes = e.Result;
                             progressbar.Progress = 0;
-                            textname.Text ="تم";
+                            txtprogress.Text ="تم";
                             File.WriteAllBytes(path, filebytes);
                             //update and insert to database
                             var n = sqlite_db.selectchant(item.Channum);
@@ -294,7 +293,7 @@ namespace soundapp
                         else
                         {
                             // a failed download shows its button again, and its row stays in the list
-                            item.visibal = true;
+                            item.visible = true;
                             this.NotifyDataSetChanged();
                         }
                         int countdownload = 0;
@@ -308,7 +307,7 @@ namespace soundapp
                             int countposition = sqlite_db.countposition();
                             for (int i = 0; i < countposition; i++)
                             {
-                               if (positions[i] < items.Count && !items[positions[i]].visibal)
+                               if (positions[i] < items.Count && !items[positions[i]].visible)
                                    items.RemoveAt(positions[i]);
                                 this.NotifyDataSetChanged();
 
@@ -321,17 +320,17 @@ namespace soundapp
 
                     };
                 #endregion
-                if (item.visibal == true)
+                if (item.visible == true)
                 {
                     progressbar.Visibility = ViewStates.Invisible;
-                    textname.Visibility = ViewStates.Invisible;
+                    txtprogress.Visibility = ViewStates.Invisible;
                     img.Visibility = ViewStates.Visible;
                 }
                 else {
                     img.Visibility = ViewStates.Invisible;
 
                     progressbar.Visibility = ViewStates.Visible;
-                    textname.Visibility = ViewStates.Visible;
+                    txtprogress.Visibility = ViewStates.Visible;
                 }
               
 
@@ -349,7 +348,7 @@ namespace soundapp
             public string Singername;
             public int SingerImage;
             public string ChantOrder;
-            public bool visibal = true;
+            public bool visible = true;
             public TableItem(string Heading,int Channum,string Channame, string Chanurl,string Chantime,int Singernum,
                 string Singername, int SingerImage, string ChantOrder)
             {
@@ -367,7 +366,7 @@ namespace soundapp
         }
         public void insertsingers()
         {
-            soundapp.nzawamel.ZawamelService ws = new global::soundapp.nzawamel.ZawamelService();
+            soundapp.nzawamel.ZawamelService ws = new soundapp.nzawamel.ZawamelService();
 
             ws.getallsingerlistAsync("thismyapp");
             ws.getallsingerlistCompleted += Nws_getallsingerlistCompleted;
