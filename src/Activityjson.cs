@@ -30,19 +30,18 @@ namespace soundapp
                 string url = "http://qualevo.comli.com/json1.php";
                 try
                 {
-                    var json = await FetchWeatherAsync(url);
-                    var count = (json["result"]).ToString();
-                    int Countss = json["result"].Count;
-                    string[,] foo = new string[Countss, 3];
-                    JsonValue result1 = json["result"];
+                    var json = await FetchJsonAsync(url);
+                    int count = json["result"].Count;
+                    string[,] rows = new string[count, 3];
+                    JsonValue result = json["result"];
 
-                    for (int i = 0; i < Countss; i++)
+                    for (int i = 0; i < count; i++)
                     {
 
 
-                        foo[i, 0] = (result1[i]["num"]).ToString();
-                        foo[i, 1] = (result1[i]["num1"]).ToString();
-                        foo[i, 2] = (result1[i]["num2"]).ToString();
+                        rows[i, 0] = result[i]["num"].ToString();
+                        rows[i, 1] = result[i]["num1"].ToString();
+                        rows[i, 2] = result[i]["num2"].ToString();
 
 
 
@@ -50,7 +49,7 @@ namespace soundapp
 
                     }
 
-                    text1.Text =  (foo[1, 2]);
+                    text1.Text = rows[1, 2];
                 }
                 catch { }
                 btnjson.Enabled = true;
@@ -58,7 +57,7 @@ namespace soundapp
 
 
         }
-        async Task<JsonValue> FetchWeatherAsync(string url)
+        async Task<JsonValue> FetchJsonAsync(string url)
 
         {
             // Create an HTTP web request using the URL:

@@ -21,7 +21,7 @@ namespace soundapp
         private System.Timers.Timer timing;
         private int numsinger;
         private int imagesinger;
-        private int numchatn;
+        private int numchant;
         private SeekBar seekBar1;
         private TextView txtchantname;
         private TextView txtdown;
@@ -58,7 +58,7 @@ namespace soundapp
             numsinger = Intent.GetIntExtra("singernum", 0);
             namesinger = Intent.GetStringExtra("singername");
             imagesinger = Intent.GetIntExtra("singerimage", 0);
-            numchatn = Intent.GetIntExtra("chantnum", 0);
+            numchant = Intent.GetIntExtra("chantnum", 0);
             chanturl = Intent.GetStringExtra("chanturl");
             namechant = Intent.GetStringExtra("chantname");
 
@@ -105,7 +105,7 @@ namespace soundapp
                         string countDown = t.ToString(@"mm\:ss");
                         txtfulltime.Text = countDown;
                         txtchantname.Text = namechant;
-                        thismusicplay = numchatn.ToString();
+                        thismusicplay = numchant.ToString();
                     });
                 }
                 catch
@@ -290,7 +290,7 @@ namespace soundapp
             int i = 0;
             foreach (var item in resultlist)
             {
-                string namechant = mysqlitedb.selectchant(Convert.ToInt16(item.chantnum));
+                string savedchant = mysqlitedb.selectchant(Convert.ToInt16(item.chantnum));
                 string urlmusic = item.chanturl;
                 if (urlmusic.Contains("shylt"))
                 {
@@ -300,7 +300,7 @@ namespace soundapp
                 {
                     urlmusic = "http://chants-host.example/chants/" + item.chanturl;
                 }
-                if (namechant == "")
+                if (savedchant == "")
                 {
                     chantforsinger[i, 0] = item.chantnum;
                     chantforsinger[i, 1] = item.chantname;

@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using soundapp.nzawamel;
 using Android.Media;
 using Android.Webkit;
-using System.Data;
 using Android.Gms.Ads;
 using Android.Graphics;
 using Android.Content.PM;
@@ -107,7 +106,7 @@ namespace soundapp
         protected override void OnResume()
         {
             base.OnResume();
-            int dddd = 0;
+            int countsingers = 0;
             tableItems.Clear();
             
                 SqliteDB sc = new SqliteDB();
@@ -118,12 +117,12 @@ namespace soundapp
                     if (singerslist[i, 0] != null)
                     {
                         tableItems.Add(new TableItem(Convert.ToInt16(singerslist[i, 0]), singerslist[i, 1], Resources.GetIdentifier(singerslist[i, 2], "drawable",PackageName),singerslist[i,3],singerslist[i,4],singerslist[i,5]));
-                        dddd++;
+                        countsingers++;
                     }
                 }
             
      
-            if (dddd==0)
+            if (countsingers==0)
             {
                 Testconnection tc = new Testconnection();
                 if (tc.CheckInternetConnection())
@@ -133,14 +132,14 @@ namespace soundapp
                 }
                 else
                 {
-                    AlertDialog.Builder alertt = new AlertDialog.Builder(this);
-                    alertt.SetTitle("الاتصال للانترنت");
-                    alertt.SetMessage("الاتصال للانترنت مطلوب ");
-                    alertt.SetPositiveButton("موافق", (senderAlert, args) =>
+                    AlertDialog.Builder alert = new AlertDialog.Builder(this);
+                    alert.SetTitle("الاتصال للانترنت");
+                    alert.SetMessage("الاتصال للانترنت مطلوب ");
+                    alert.SetPositiveButton("موافق", (senderAlert, args) =>
                     {
                         progressLayout.Visibility = ViewStates.Gone;
                     });
-                    alertt.Show();
+                    alert.Show();
 
                 }
 
@@ -178,7 +177,6 @@ namespace soundapp
         private void Nws_getallsingerlistCompleted(object sender, getallsingerlistCompletedEventArgs e)
         {
           
-                DataTable th = new DataTable();
                 SqliteDB sc = new SqliteDB();
 
                 if (e.Error != null)
@@ -295,7 +293,7 @@ namespace soundapp
         private string[,] singerslist = null;
         protected override void OnCreate(Bundle savedInstanceState)
         {
-            int kh = 0;
+            int countsingers = 0;
             base.OnCreate(savedInstanceState);
             SetContentView(Resource.Layout.items_subs);
             listv = FindViewById<ListView>(Resource.Id.lvsubs);
@@ -309,10 +307,10 @@ namespace soundapp
                 if (singerslist[i, 0] != null)
                 {
                     tableItems.Add(new TableItem(Convert.ToInt16(singerslist[i, 0]), singerslist[i, 1], singerslist[i, 2],singerslist[i,3],singerslist[i,4],singerslist[i,5]));
-                    kh++;
+                    countsingers++;
                 }
             }
-            if (kh == 0)
+            if (countsingers == 0)
             {
                 var intent = new Intent(this, typeof(Activitysingeritems));
                 StartActivity(intent);

@@ -128,7 +128,7 @@ namespace soundapp
         protected override void OnResume()
         {
             base.OnResume();
-            int dddd = 0;
+            int countsingers = 0;
             tableItems.Clear();
 
             SqliteDB sc = new SqliteDB();
@@ -139,11 +139,11 @@ namespace soundapp
                 if (singerslist[i, 0] != null)
                 {
                     tableItems.Add(new TableItem(Convert.ToInt16(singerslist[i, 0]), singerslist[i, 1], Resources.GetIdentifier(singerslist[i, 2], "drawable", PackageName), singerslist[i, 3], singerslist[i, 4], singerslist[i, 5]));
-                    dddd++;
+                    countsingers++;
                 }
             }
 
-            if (dddd == 0)
+            if (countsingers == 0)
             {
                 Testconnection tc = new Testconnection();
                 if (tc.CheckInternetConnection())

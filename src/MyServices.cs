@@ -6,7 +6,6 @@ using Android.OS;
 using Android.Runtime;
 using soundapp.nzawamel;
 using System;
-using System.Data;
 using System.Threading;
 using System.Threading.Tasks;
 using AndroidSQLite;
@@ -61,28 +60,27 @@ namespace soundapp
             {
                
 
-                DataTable dnd = new DataTable();
                 ChantNofi[] nofilist = e.Result;
                 SqliteDB sc = new SqliteDB();
                 Intent openIntent;
                 foreach (ChantNofi cn in nofilist)
                 {
                     string s = cn.chantnum;
-                    int nums = 0;
+                    int chantnum = 0;
                     if (s != "")
-                        nums = Convert.ToInt16(s);
+                        chantnum = Convert.ToInt16(s);
 
 
-                    if (sc.selectchantthatsendnotification(nums) == "")
+                    if (sc.selectchantthatsendnotification(chantnum) == "")
                     {
-                        sc.Inserttonotificationtable(nums);
+                        sc.Inserttonotificationtable(chantnum);
 
 
                         openIntent = new Intent(this, typeof(Activitylist));
                         openIntent.PutExtra("namesinger", cn.singername);
                         openIntent.PutExtra("numsinger", cn.singernum);
                         openIntent.PutExtra("imagesinger", Resources.GetIdentifier(cn.singerimage, "drawable", PackageName));
-                        PendingIntent intent = PendingIntent.GetActivity(this, nums,
+                        PendingIntent intent = PendingIntent.GetActivity(this, chantnum,
                                 openIntent, PendingIntentFlags.UpdateCurrent);
 
                         // Instantiate the builder and set notification elements:
@@ -99,7 +97,7 @@ namespace soundapp
                             GetSystemService(Context.NotificationService) as NotificationManager;
 
                         // Publish the notification:
-                        notificationManager.Notify(nums, notification);
+                        notificationManager.Notify(chantnum, notification);
 
 
 
