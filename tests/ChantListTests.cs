@@ -9,7 +9,7 @@ using Xunit;
 
 namespace soundapp.tests
 {
-    // Jobs 4 and 5: the chant download list and downloading a chant.
+    // The chant download list and downloading a chant.
     public class ChantListTests
     {
         public ChantListTests() => Phone.Reset();

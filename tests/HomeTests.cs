@@ -8,7 +8,7 @@ using Xunit;
 
 namespace soundapp.tests
 {
-    // Jobs 1, 2, 3 and 8: home, share, the download section and the saved singers; the offline dialogs.
+    // Home, share, the download section and the saved singers; the offline dialogs.
     public class HomeTests
     {
         public HomeTests() => Phone.Reset();

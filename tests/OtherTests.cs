@@ -6,7 +6,7 @@ using Xunit;
 
 namespace soundapp.tests
 {
-    // Jobs 11, 12 and 13, and the rules of the data layer that the jobs rest on.
+    // The JSON screen, clearing the saved chants, the bundled database, and the rules of the data layer.
     public class OtherTests
     {
         public OtherTests() => Phone.Reset();

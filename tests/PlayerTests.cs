@@ -8,7 +8,7 @@ using Xunit;
 
 namespace soundapp.tests
 {
-    // Jobs 6 and 7: playing online and playing the saved chants.
+    // Playing online and playing the saved chants.
     public class PlayerTests
     {
         public PlayerTests() => Phone.Reset();

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace soundapp.tests
 {
-    // Jobs 9 and 10: the new-chant notifications and the exit on a phone call.
+    // The new-chant notifications and the exit on a phone call.
     public class ServiceTests
     {
         public ServiceTests() => Phone.Reset();
