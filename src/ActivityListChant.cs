@@ -25,7 +25,7 @@ namespace soundapp
 		private System.Timers.Timer timing;
 		private SeekBar seekBar1;
 		private TextView txtdown;
-		private TextView txtremaintime;
+		private TextView txtelapsedtime;
 		private TextView txtfulltime;
 		private string[,] chantforsinger;
 		private int countrowmusic = 0;
@@ -65,7 +65,7 @@ namespace soundapp
 			timing.Elapsed += new ElapsedEventHandler(t_Elapsed);
 
 			seekBar1 = FindViewById<SeekBar>(Resource.Id.seekBar1);
-			txtremaintime = (TextView)FindViewById(Resource.Id.textView4);
+			txtelapsedtime = (TextView)FindViewById(Resource.Id.textView4);
 			txtfulltime = (TextView)FindViewById(Resource.Id.textView5);
 			Button btnplaypuss = FindViewById<Button>(Resource.Id.btnplaypuss);
 
@@ -77,10 +77,10 @@ namespace soundapp
 
 			btnplaypuss.Click += (e, t) =>
 			{
-				if (txtremaintime.Enabled == true)
+				if (txtelapsedtime.Enabled == true)
 				{
 					btnplaypuss.SetBackgroundResource(Resource.Drawable.play);
-					txtremaintime.Enabled = false;
+					txtelapsedtime.Enabled = false;
 					player.Pause();
 					this.timing.Stop();
 
@@ -88,7 +88,7 @@ namespace soundapp
 				else
 				{
 					btnplaypuss.SetBackgroundResource(Resource.Drawable.pausen);
-					txtremaintime.Enabled = true;
+					txtelapsedtime.Enabled = true;
 					player.Start();
 					this.timing.Start();
 
@@ -101,7 +101,7 @@ namespace soundapp
 			btnnextchant.Click += (e, t) =>
 			   {
 				   btnplaypuss.SetBackgroundResource(Resource.Drawable.pausen);
-				   txtremaintime.Enabled = true;
+				   txtelapsedtime.Enabled = true;
 
 				string nextchantitem = "";
 				timing.Stop();
@@ -143,7 +143,7 @@ namespace soundapp
 			btnsoundbefore.Click += (e, t) =>
 			   {
 				   btnplaypuss.SetBackgroundResource(Resource.Drawable.pausen);
-				   txtremaintime.Enabled = true;
+				   txtelapsedtime.Enabled = true;
 				   string chantbefore = "";
 					timing.Stop();
 				   for (int j = countrowmusic - 1; j >= 0; j--)
@@ -180,7 +180,7 @@ namespace soundapp
 				   player.Completion += Player_Completion;
 			   };
 			txtfulltime.Visibility = ViewStates.Invisible;
-			txtremaintime.Visibility = ViewStates.Invisible;
+			txtelapsedtime.Visibility = ViewStates.Invisible;
 
 			seekBar1.ProgressChanged += (sender, e) =>
 			{
@@ -305,7 +305,7 @@ namespace soundapp
 			player.Prepare();
 			seekBar1.Max = player.Duration;
 			txtfulltime.Visibility = ViewStates.Visible;
-			txtremaintime.Visibility = ViewStates.Visible;
+			txtelapsedtime.Visibility = ViewStates.Visible;
 			TimeSpan t = TimeSpan.FromMilliseconds(player.Duration);
 			string countDown = t.ToString(@"mm\:ss");
 			txtfulltime.Text =  countDown;
@@ -318,7 +318,7 @@ namespace soundapp
 				seekBar1.Progress = player.CurrentPosition;
 				TimeSpan t = TimeSpan.FromMilliseconds(player.CurrentPosition);
 				string countDown = t.ToString(@"mm\:ss");
-				txtremaintime.Text = countDown;
+				txtelapsedtime.Text = countDown;
 			});
 
 		}

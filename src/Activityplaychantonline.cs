@@ -25,7 +25,7 @@ namespace soundapp
         private SeekBar seekBar1;
         private TextView txtchantname;
         private TextView txtdown;
-        private TextView txtremaintime;
+        private TextView txtelapsedtime;
         private TextView txtfulltime;
         private int countrowmusic;
         private int currentmusicplay;
@@ -68,7 +68,7 @@ namespace soundapp
 
 
             txtchantname = (TextView)FindViewById(Resource.Id.txtchantname);
-            txtremaintime = (TextView)FindViewById(Resource.Id.textView4);
+            txtelapsedtime = (TextView)FindViewById(Resource.Id.textView4);
             txtfulltime = (TextView)FindViewById(Resource.Id.textView5);
             Button btnplaypuss = FindViewById<Button>(Resource.Id.btnplaypuss);
 
@@ -116,10 +116,10 @@ namespace soundapp
             })).Start();
             btnplaypuss.Click += (e, t) =>
 			{
-				if (txtremaintime.Enabled == true)
+				if (txtelapsedtime.Enabled == true)
 				{
 					btnplaypuss.SetBackgroundResource(Resource.Drawable.play);
-					txtremaintime.Enabled = false;
+					txtelapsedtime.Enabled = false;
 					player.Pause();
 					this.timing.Stop();
 
@@ -127,7 +127,7 @@ namespace soundapp
 				else
 				{
 					btnplaypuss.SetBackgroundResource(Resource.Drawable.pausen);
-					txtremaintime.Enabled = true;
+					txtelapsedtime.Enabled = true;
 					player.Start();
 					this.timing.Start();
 
@@ -411,7 +411,7 @@ namespace soundapp
             {
                 seekBar1.Max = duration;
                 txtfulltime.Visibility = ViewStates.Visible;
-                txtremaintime.Visibility = ViewStates.Visible;
+                txtelapsedtime.Visibility = ViewStates.Visible;
             });
         }
 
@@ -422,7 +422,7 @@ namespace soundapp
                 seekBar1.Progress = player.CurrentPosition;
                 TimeSpan t = TimeSpan.FromMilliseconds(player.CurrentPosition);
                 string countDown = t.ToString(@"mm\:ss");
-                txtremaintime.Text = countDown;
+                txtelapsedtime.Text = countDown;
             });
 
 
